@@ -40,10 +40,12 @@ public static class Host
             for (int i = (int)Math.Round(double.Parse(w[1], CultureInfo.InvariantCulture) / Time.deltaTime); i > 0 && !Application.quit; i--)
                 Engine.Frame();
         }
-        else if (w[0] == "click" && w.Length > 1 && Engine.objects.Any(g => g.name == w[1] && g.activeInHierarchy))
+        else if (w[0] == "click" && w.Length > 1)
         {
-            var title = Engine.objects.Select(g => g.GetComponent<TitleScene>()).First(t => t != null);
-            typeof(TitleScene).GetMethod(w[1]).Invoke(title, null);
+            var title = Engine.objects.Select(g => g.GetComponent<TitleScene>()).FirstOrDefault(t => t != null);
+            if (title != null && Engine.objects.Any(g => g.name == w[1] && g.activeInHierarchy))
+                typeof(TitleScene).GetMethod(w[1]).Invoke(title, null);
+            else Console.WriteLine("no button " + w[1] + " on the screen");
         }
         else if (Enum.TryParse(w[0], out KeyCode key))
         {

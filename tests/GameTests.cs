@@ -41,7 +41,7 @@ public class GameTests
         return s;
     }
 
-    private const string TO_PELLET = "LeftArrow,wait 1.2,DownArrow,wait 0.6";
+    private static readonly string[] TO_PELLET = { "LeftArrow", "wait 1.2", "DownArrow", "wait 0.6" };
 
     [Fact]
     public void Title_ShowsSavedScoresLinesUpAndQuitsOnEsc()
@@ -167,7 +167,7 @@ public class GameTests
     public void Stage_Pellet_200PointsEnemiesWeakForEightSeconds()
     {
         Stage();
-        var s = Play(TO_PELLET.Split(','));
+        var s = Play(TO_PELLET);
         Assert.Contains("#.##w#w##.#", s);
         Assert.Contains("score 500 dots 24", s);
         Assert.Equal(new[] { 1, 1, 1, 1 }, GameMain.MON_MODE);
@@ -180,7 +180,7 @@ public class GameTests
     public void Stage_SecondPellet_KeepsEnemiesWeakUntilEightSecondsAfterIt()
     {
         Stage();
-        Assert.Contains("score 1120", Play(TO_PELLET.Split(',').Append("RightArrow").Append("wait 2.4").ToArray()));
+        Assert.Contains("score 1120", Play(TO_PELLET.Concat(new[] { "RightArrow", "wait 2.4" }).ToArray()));
         Play("wait 5.6");
         Assert.Equal(new[] { 1, 1, 1, 1 }, GameMain.MON_MODE);
         Play("wait 2.1");
