@@ -11,7 +11,6 @@ using UnityEngine;
 
 Host.Register();
 Engine.Load(args.Length > 0 ? args[0] : "TitleScene");
-Engine.Frame();
 Console.Write(Host.Screen());
 for (string line; !Application.quit && (line = Console.ReadLine()) != null;)
 {

@@ -148,14 +148,21 @@ namespace UnityEngine
             next = null;
             Console.WriteLine("scene " + name);
             scenes[name]();
+            StartNew();
+        }
+
+        // Start once, before a script's first Update, also for what other Start calls make.
+        private static void StartNew()
+        {
+            List<MonoBehaviour> fresh;
+            while ((fresh = Scripts().Where(s => !s.started && s.enabled).ToList()).Count > 0)
+                foreach (var s in fresh) { s.started = true; s.Send("Start"); }
         }
 
         public static void Frame()
         {
             time += Time.deltaTime;
-            List<MonoBehaviour> fresh;
-            while ((fresh = Scripts().Where(s => !s.started && s.enabled).ToList()).Count > 0)
-                foreach (var s in fresh) { s.started = true; s.Send("Start"); }
+            StartNew();
             foreach (var s in Scripts())
                 if (s.started && s.enabled && !s.gameObject.destroyed) s.Send("Update");
             Touch();

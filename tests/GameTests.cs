@@ -11,23 +11,25 @@ public class GameTests
 {
     static GameTests() => Host.Register();
 
-    // Starts a scene, with saved settings of key=value lines, and runs its first frame.
+    // Starts a scene with saved settings of key=value lines.
     private static string Load(string scene, params string[] prefs)
     {
         PlayerPrefs.path = Path.GetTempFileName();
         File.WriteAllLines(PlayerPrefs.path, prefs);
         Application.quit = false;
-        Engine.Load(scene);
-        return Play("wait 0.02");
+        return Printed(() => Engine.Load(scene));
     }
 
-    // Typed lines; returns what was printed, then the screen.
-    private static string Play(params string[] lines)
+    // Typed lines.
+    private static string Play(params string[] lines) => Printed(() => { foreach (var line in lines) Host.Run(line); });
+
+    // What was printed, then the screen.
+    private static string Printed(Action act)
     {
         var printed = new StringWriter();
         var console = Console.Out;
         Console.SetOut(printed);
-        try { foreach (var line in lines) Host.Run(line); }
+        try { act(); }
         finally { Console.SetOut(console); }
         return printed + Host.Screen();
     }
@@ -106,7 +108,7 @@ public class GameTests
         Assert.Contains("SOUND=1", File.ReadAllText(PlayerPrefs.path));
         PlayerPrefs.path = PlayerPrefs.path;
         Engine.Load("TitleScene");
-        s = Play("wait 0.02", "click OnClick_option");
+        s = Play("click OnClick_option");
         Assert.Contains("OPT_VALUE0: True\nOPT_VALUE1: 0\nOPT_VALUE2: True\n", s);
         Assert.True(GameController.SOUND_SWITCH && GameController.GAME_SPEED_HI);
     }
