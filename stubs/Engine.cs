@@ -141,9 +141,6 @@ namespace UnityEngine
         public static void Load(string name)
         {
             foreach (var g in objects.ToList()) Destroy(g);
-            objects.Clear();
-            invokes.Clear();
-            contacts.Clear();
             scene = name;
             next = null;
             Console.WriteLine("scene " + name);
