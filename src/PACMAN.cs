@@ -141,8 +141,8 @@ public class PACMAN : MonoBehaviour
           // one_pass lets only the first contact cause a death, so overlapping enemies cannot
           // trigger it twice.
           if(one_pass){
-            one_pass=false; 
-            // With MUTEKI set the contact is ignored, but one_pass stays false.
+            // With MUTEKI set the contact is ignored and one_pass stays true for later catches.
+            one_pass=GameController.MUTEKI; 
             if (!GameController.MUTEKI){
               GameMain.stop = true;
               animator.SetBool("isDETH", true);
@@ -181,14 +181,13 @@ public class PACMAN : MonoBehaviour
             GameMain.score+=GET_IJIKE_SCORE[ij];
             Vector3 pos;
             pos = other.transform.position;
-            // The popup slot uses the uncapped IJIKE_RENZOKU, so it must stay below 4 or the array
-            // index fails.
-            MON_SCORE[IJIKE_RENZOKU]=(GameObject)Instantiate(MON_SCORE_[IJIKE_RENZOKU],pos,Quaternion.identity);
+            // The popup slot is the capped index too, so a fifth or later catch shows 7650 again.
+            MON_SCORE[ij]=(GameObject)Instantiate(MON_SCORE_[ij],pos,Quaternion.identity);
             
-            DSP_MOJI_M[IJIKE_RENZOKU]=true;
+            DSP_MOJI_M[ij]=true;
             // Each slot has its own timer method so popups from quick catches are removed
             // independently after 3 seconds.
-            switch(IJIKE_RENZOKU){
+            switch(ij){
               case 0:
               Invoke("IJIKE_MOJI_OFF0",3);
               break;

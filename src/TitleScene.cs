@@ -219,9 +219,9 @@ public class TitleScene : MonoBehaviour
         if(ON_ROTATION){
           TITLE3D.transform.Rotate(new Vector3(360, 0, 0) * Time.deltaTime);
        
-          // The title spins 360 degrees per second; a full turn is found when the rounded pitch
-          // reads 360, after which the title is reset.
-          if (Math.Round(TITLE3D.transform.localEulerAngles.x)==360){
+          // The title spins 360 degrees per second from TM2 3, so a full turn is done when TM2
+          // reaches 4 at any frame rate, after which the title is reset.
+          if (TM2>=4){
             ON_ROTATION = false; 
             TM2=0;
             TITLE3D.transform.rotation=Quaternion.Euler(0f,180f,0);
