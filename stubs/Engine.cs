@@ -67,14 +67,11 @@ namespace UnityEngine
         public bool enabled = true;
     }
 
-    /// <summary>
-    /// Positions add up from parent to child. Rotation is kept as unparented Euler angles in double
-    /// precision, so that a full turn made of frame steps ends just below 360, where Unity can read it.
-    /// </summary>
+    /// <summary>Positions add up from parent to child; rotation is kept as unparented Euler angles.</summary>
     public class Transform : Component
     {
         public Vector3 localPosition;
-        private double ex, ey, ez;
+        private Vector3 euler;
         internal readonly List<Transform> children = new List<Transform>();
         private Transform _parent;
 
@@ -92,13 +89,11 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get => Quaternion.Euler((float)ex, (float)ey, (float)ez);
-            set { ex = value.euler.x; ey = value.euler.y; ez = value.euler.z; }
+            get => new Quaternion { euler = euler };
+            set => euler = value.euler;
         }
 
-        public Vector3 localEulerAngles => new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-        private static float Wrap(double a) => (float)(a - Math.Floor(a / 360) * 360);
-        public void Rotate(Vector3 eulers) { ex += eulers.x; ey += eulers.y; ez += eulers.z; }
+        public void Rotate(Vector3 eulers) => euler = euler + eulers;
         public Transform GetChild(int index) => children[index];
     }
 
