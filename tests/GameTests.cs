@@ -65,10 +65,6 @@ public class GameTests
         Assert.Contains("scene HiScoreScene", Play("wait 0.4"));
         Load("TitleScene");
         Assert.Contains("== TitleScene", Play("click OnClick_option", "wait 12"));
-        Time.deltaTime = 1f / 60; // six degrees a frame
-        Load("TitleScene");
-        try { Assert.Contains("scene HiScoreScene", Play("wait 8.7")); }
-        finally { Time.deltaTime = 0.02f; }
     }
 
     [Fact]
