@@ -182,7 +182,7 @@ public class PACMAN : MonoBehaviour
             Vector3 pos;
             pos = other.transform.position;
             // The popup slot is the capped index too, so a fifth or later catch shows 7650 again.
-            MON_SCORE[ij]=(GameObject)Instantiate(MON_SCORE_[ij],pos,Quaternion.identity);
+            MON_SCORE[ij]=Instantiate(MON_SCORE_[ij],pos,Quaternion.identity);
             
             DSP_MOJI_M[ij]=true;
             // Each slot has its own timer method so popups from quick catches are removed
@@ -220,7 +220,7 @@ public class PACMAN : MonoBehaviour
             DSP_MOJI_F=true;
             Vector3 pos;
             pos = other.transform.position;
-            FRUIT_SCORE=(GameObject)Instantiate(FRUIT_SCORE_[ds],pos,Quaternion.identity);
+            FRUIT_SCORE=Instantiate(FRUIT_SCORE_[ds],pos,Quaternion.identity);
             
             Invoke("FRUIT_SCORE_DSP_OFF",3);
 

@@ -74,7 +74,7 @@ public class TitleScene : MonoBehaviour
         
         //title
         Vector3 pos2 = new Vector3(0, 6,18);
-          TITLE3D = (GameObject)Instantiate(
+          TITLE3D = Instantiate(
                 TITLE,
                 pos2,
                 Quaternion.identity
@@ -98,7 +98,7 @@ public class TitleScene : MonoBehaviour
          Vector3 pos;
         
          pos = new Vector3(CPOS,-0.5f,-2f);
-         PACMAN=(GameObject)Instantiate(
+         PACMAN=Instantiate(
                 PAC,
                 pos,
                 Quaternion.identity
@@ -110,7 +110,7 @@ public class TitleScene : MonoBehaviour
          // Enemies line up behind the player, 1.2 units apart, starting 2 units back; e.g. the
          // first at CPOS-2, the last at CPOS-5.6.
          MON_POS[i]  = new Vector3(CPOS-i*1.2f-2,-0.5f,-2f);
-         MONSTER[i]=(GameObject)Instantiate(
+         MONSTER[i]=Instantiate(
                 MONSTERp[i],
                 MON_POS[i] ,
                 Quaternion.identity
