@@ -118,10 +118,9 @@ public class PACMAN : MonoBehaviour
                 GameMain.MONSTER[0, i].SetActive(false);
                 GameMain.MONSTER[1, i].SetActive(true);
                 GameMain.MONSTER[2, i].SetActive(false);
-                int t = GameMain.MON_move_direction[i];
                 // The weak model is turned to match the enemy's current heading so the switch does
                 // not show a jump.
-                GameMain.MONSTER[1, i].transform.rotation=Quaternion.Euler(0f,angle[t],0);
+                GameMain.MONSTER[1, i].transform.rotation=Quaternion.Euler(0f,angle[GameMain.MON_move_direction[i]],0);
             }
             }
             if (SOUND_SW){
@@ -172,17 +171,14 @@ public class PACMAN : MonoBehaviour
             GameMain.MONSTER[0, i].SetActive(false);
             GameMain.MONSTER[1, i].SetActive(false);
             GameMain.MONSTER[2, i].SetActive(true);
-            int t = GameMain.MON_move_direction[i];
-            GameMain.MONSTER[2, i].transform.rotation=Quaternion.Euler(0f,angle[t],0);
+            GameMain.MONSTER[2, i].transform.rotation=Quaternion.Euler(0f,angle[GameMain.MON_move_direction[i]],0);
             // one_pass is set back here, so eating enemies never blocks later catches.
             one_pass=true;
             int ij=IJIKE_RENZOKU;
             if (ij>3){ij=3;}
             GameMain.score+=GET_IJIKE_SCORE[ij];
-            Vector3 pos;
-            pos = other.transform.position;
             // The popup slot is the capped index too, so a fifth or later catch shows 7650 again.
-            MON_SCORE[ij]=Instantiate(MON_SCORE_[ij],pos,Quaternion.identity);
+            MON_SCORE[ij]=Instantiate(MON_SCORE_[ij],other.transform.position,Quaternion.identity);
             
             DSP_MOJI_M[ij]=true;
             // Each slot has its own timer method so popups from quick catches are removed
@@ -209,18 +205,15 @@ public class PACMAN : MonoBehaviour
         if (other.tag=="FRUIT"){
             GameMain.ON_DSP_FRUIT=false;
             Destroy (other.gameObject);
-            int st = GameController.STAGE;
             int ds=0;
             // Stage 0 fruit scores 1000 and any later stage 2000; ds also picks the matching score
             // popup.
-            if (st>0){ds=1;}
+            if (GameController.STAGE>0){ds=1;}
             GameMain.score +=1000+ds*1000;
            
 
             DSP_MOJI_F=true;
-            Vector3 pos;
-            pos = other.transform.position;
-            FRUIT_SCORE=Instantiate(FRUIT_SCORE_[ds],pos,Quaternion.identity);
+            FRUIT_SCORE=Instantiate(FRUIT_SCORE_[ds],other.transform.position,Quaternion.identity);
             
             Invoke("FRUIT_SCORE_DSP_OFF",3);
 
@@ -275,8 +268,7 @@ public class PACMAN : MonoBehaviour
            // left as they are.
            if (GameMain.MON_MODE[i] == 1) {
             GameMain.MON_MODE[i] = 0;
-            int t = GameMain.MON_move_direction[i];
-            GameMain.MONSTER[0, i].transform.rotation=Quaternion.Euler(0f,angle[t],0);
+            GameMain.MONSTER[0, i].transform.rotation=Quaternion.Euler(0f,angle[GameMain.MON_move_direction[i]],0);
             GameMain.MONSTER[0, i].SetActive(true);
             GameMain.MONSTER[1, i].SetActive(false);
             GameMain.MONSTER[2, i].SetActive(false);

@@ -73,10 +73,9 @@ public class TitleScene : MonoBehaviour
     {
         
         //title
-        Vector3 pos2 = new Vector3(0, 6,18);
           TITLE3D = Instantiate(
                 TITLE,
-                pos2,
+                new Vector3(0, 6,18),
                 Quaternion.identity
             );
         //variation of title
@@ -95,12 +94,9 @@ public class TitleScene : MonoBehaviour
        
         //プレイヤー設定
          CPOS=-7.6f;
-         Vector3 pos;
-        
-         pos = new Vector3(CPOS,-0.5f,-2f);
          PACMAN=Instantiate(
                 PAC,
-                pos,
+                new Vector3(CPOS,-0.5f,-2f),
                 Quaternion.identity
             );
         PACMAN.transform.rotation=Quaternion.Euler(0f,90f,0);
@@ -314,12 +310,9 @@ public class TitleScene : MonoBehaviour
         // Lays a 20 by 3 floor of blocks under the run, from x -10 to 9 and z -3 to -1.
         for (int xx=0;xx<20;xx++){
           for (int zz=-3;zz<0;zz++){
-              Vector3 pos2;   
-              pos2 = new Vector3(xx-10,-0.8f,zz);
-
                 Instantiate(
                 BLOCK,
-                pos2,
+                new Vector3(xx-10,-0.8f,zz),
                 Quaternion.identity
             );
           }
