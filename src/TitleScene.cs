@@ -12,7 +12,7 @@ public class TitleScene : MonoBehaviour
 
     public GameObject PAC;
     public GameObject[] MONSTERp = new GameObject[4];
-    private GameObject MON_D;
+    private GameObject MON_EYE;
 
     private GameObject[] MONSTER = new GameObject[4];
     private GameObject PACMAN;
@@ -176,9 +176,9 @@ public class TitleScene : MonoBehaviour
 
         //モンスターの眼球
          for (int i=0;i<4;i++){
-            MON_D = MONSTER[i].transform.GetChild(1).gameObject;
-            MON_POS[i]=MON_D.transform.position;
-            MON_D.transform.Rotate(new Vector3(0, 90, 0) * Time.deltaTime);
+            MON_EYE = MONSTER[i].transform.GetChild(1).gameObject;
+            MON_POS[i]=MON_EYE.transform.position;
+            MON_EYE.transform.Rotate(new Vector3(0, 90, 0) * Time.deltaTime);
          }
 
         // Movement and the arrow keys wait until 0.4 seconds after the scene starts.
